@@ -1,0 +1,36 @@
+using Mirror;
+using TMPro;
+using UnityEngine;
+
+public class NickNameInitializer : NetworkBehaviour
+{
+    [SerializeField] private TMP_Text _nickName;
+
+    private string _playerName;
+    
+    /// <summary>
+    /// Each client sends the nickname from its local ServerSettings, and the server then relays it
+    /// to all clients. Nothing is sent when ServerSettings is absent.
+    /// </summary>
+    public override void OnStartClient()
+    {
+        ServerSettings serverSettings = FindObjectOfType<ServerSettings>();
+        if (serverSettings != null)
+        {
+            CmdChangeNick(serverSettings.NickName);
+        }
+    }
+    
+    [Command]
+    private void CmdChangeNick(string nickName)
+    {
+        _playerName = nickName;
+        RpcVisibleNick(_playerName);
+    }
+
+    [ClientRpc]
+    private void RpcVisibleNick(string nickName)
+    {
+        _nickName.text = nickName;
+    }
+}

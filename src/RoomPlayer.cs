@@ -1,0 +1,26 @@
+using Mirror;
+using System.Collections.Generic;
+using UnityEngine;
+
+
+public class RoomPlayer : NetworkBehaviour {
+    public override void OnStartAuthority() {
+        CmdSetPlayerPosition();
+    }
+    [Command]
+    private void CmdSetPlayerPosition() {
+        GameObject spawnPointsParrent = FindObjectOfType<SpawnPool>().gameObject;
+        for (int i = 0; i < spawnPointsParrent.transform.childCount; i++) {
+            _positions.Add(spawnPointsParrent.transform.GetChild(i).transform); 
+        }
+        // The spawn index follows the server's connection count, so the Nth connection takes
+        // SpawnPool child N-1; there must be enough children.
+        RpcMovePlayer(_positions[NetworkServer.connections.Count - 1].transform);
+    }
+    [ClientRpc]
+    private void RpcMovePlayer(Transform parent) {
+        transform.position = parent.position;
+    }
+    
+    private List<Transform> _positions = new List<Transform>();
+}
