@@ -19,9 +19,9 @@ public class SelectImposter : NetworkBehaviour {
                     players.Add(player);
                 }
             }
-            
-            RpcSetImposter();
         }
+
+        RpcSetImposter();
     }
 
     [ClientRpc]
