@@ -5,7 +5,7 @@ using UnityEngine;
 public class ServerSettings : NetworkBehaviour {
     
     [SerializeField] private TMP_InputField _nickNameInputField;
-    public string NickName => _nickNameInputField.text;
+    public string NickName => _nickName;
 
     private void Start() {
         // The object is kept across scene loads so the nickname input survives scene changes.
