@@ -3,26 +3,25 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace Cinemachine
+namespace Cinemachine;
+
+public class CinemachineComponentBase { }
+
+public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
 {
-    public class CinemachineComponentBase { }
+    public float m_AmplitudeGain;
+}
 
-    public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
+public class CinemachineVirtualCamera : MonoBehaviour
+{
+    private readonly List<CinemachineComponentBase> _stages = new List<CinemachineComponentBase>();
+
+    public T AddCinemachineComponent<T>() where T : CinemachineComponentBase, new()
     {
-        public float m_AmplitudeGain;
+        var stage = new T();
+        _stages.Add(stage);
+        return stage;
     }
 
-    public class CinemachineVirtualCamera : MonoBehaviour
-    {
-        private readonly List<CinemachineComponentBase> _stages = new List<CinemachineComponentBase>();
-
-        public T AddCinemachineComponent<T>() where T : CinemachineComponentBase, new()
-        {
-            var stage = new T();
-            _stages.Add(stage);
-            return stage;
-        }
-
-        public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => _stages.OfType<T>().FirstOrDefault();
-    }
+    public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => _stages.OfType<T>().FirstOrDefault();
 }

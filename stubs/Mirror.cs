@@ -6,99 +6,99 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace Mirror
+namespace Mirror;
+
+// Attributes that mark commands, RPCs, callbacks and synced fields: here the calls go straight through.
+public class CommandAttribute : Attribute { }
+public class ClientRpcAttribute : Attribute { }
+public class ServerCallbackAttribute : Attribute { }
+public class ClientCallbackAttribute : Attribute { }
+public class SyncVarAttribute : Attribute { }
+
+public class SyncList<T> : List<T> { }
+
+public class NetworkIdentity : MonoBehaviour
 {
-    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ServerCallbackAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ClientCallbackAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { }
+    public bool isLocalPlayer { get; internal set; }
+    internal bool spawned;
+}
 
-    public class SyncList<T> : List<T> { }
+[RequireComponent(typeof(NetworkIdentity))]
+public class NetworkBehaviour : MonoBehaviour
+{
+    public bool isLocalPlayer => GetComponent<NetworkIdentity>().isLocalPlayer;
+    public virtual void OnStartServer() { }
+    public virtual void OnStartClient() { }
+    public virtual void OnStartAuthority() { }
+    public virtual void OnStartLocalPlayer() { }
+}
 
-    public class NetworkIdentity : MonoBehaviour
+public class NetworkConnectionToClient
+{
+    public readonly int connectionId;
+    public NetworkIdentity identity { get; internal set; }
+    public NetworkConnectionToClient(int connectionId) { this.connectionId = connectionId; }
+}
+
+public static class NetworkServer
+{
+    public static bool active { get; internal set; }
+    public static readonly Dictionary<int, NetworkConnectionToClient> connections = new Dictionary<int, NetworkConnectionToClient>();
+
+    public static void Spawn(GameObject obj)
     {
-        public bool isLocalPlayer { get; internal set; }
-        internal bool spawned;
+        obj.GetComponent<NetworkIdentity>().spawned = true;
+        Behaviours(obj).ForEach(b => b.OnStartServer());
+        Behaviours(obj).ForEach(b => b.OnStartClient());
     }
 
-    [RequireComponent(typeof(NetworkIdentity))]
-    public class NetworkBehaviour : MonoBehaviour
+    /// <summary>Connection 0 is the host's own, so its player is the local player.</summary>
+    public static void AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
     {
-        public bool isLocalPlayer => GetComponent<NetworkIdentity>().isLocalPlayer;
-        public virtual void OnStartServer() { }
-        public virtual void OnStartClient() { }
-        public virtual void OnStartAuthority() { }
-        public virtual void OnStartLocalPlayer() { }
-    }
-
-    public class NetworkConnectionToClient
-    {
-        public readonly int connectionId;
-        public NetworkIdentity identity { get; internal set; }
-        public NetworkConnectionToClient(int connectionId) { this.connectionId = connectionId; }
-    }
-
-    public static class NetworkServer
-    {
-        public static bool active { get; internal set; }
-        public static readonly Dictionary<int, NetworkConnectionToClient> connections = new Dictionary<int, NetworkConnectionToClient>();
-
-        public static void Spawn(GameObject obj)
+        connections[conn.connectionId] = conn;
+        conn.identity = player.GetComponent<NetworkIdentity>();
+        conn.identity.isLocalPlayer = conn.connectionId == 0;
+        Spawn(player);
+        Behaviours(player).ForEach(b => b.OnStartAuthority());
+        if (conn.identity.isLocalPlayer)
         {
-            obj.GetComponent<NetworkIdentity>().spawned = true;
-            Behaviours(obj).ForEach(b => b.OnStartServer());
-            Behaviours(obj).ForEach(b => b.OnStartClient());
+            Behaviours(player).ForEach(b => b.OnStartLocalPlayer());
         }
-
-        /// <summary>Connection 0 is the host's own, so its player is the local player.</summary>
-        public static void AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
-        {
-            connections[conn.connectionId] = conn;
-            conn.identity = player.GetComponent<NetworkIdentity>();
-            conn.identity.isLocalPlayer = conn.connectionId == 0;
-            Spawn(player);
-            Behaviours(player).ForEach(b => b.OnStartAuthority());
-            if (conn.identity.isLocalPlayer)
-            {
-                Behaviours(player).ForEach(b => b.OnStartLocalPlayer());
-            }
-        }
-
-        public static void SpawnObjects()
-        {
-            foreach (NetworkIdentity identity in UnityEngine.Object.FindObjectsOfType<NetworkIdentity>().Where(i => !i.spawned))
-            {
-                Spawn(identity.gameObject);
-            }
-        }
-
-        public static void Shutdown()
-        {
-            active = false;
-            NetworkClient.active = false;
-            connections.Clear();
-        }
-
-        private static List<NetworkBehaviour> Behaviours(GameObject obj) => obj.components.OfType<NetworkBehaviour>().ToList();
     }
 
-    public static class NetworkClient
+    public static void SpawnObjects()
     {
-        public static bool active { get; internal set; }
-    }
-
-    public class NetworkManager : MonoBehaviour
-    {
-        public static NetworkManager singleton { get; private set; }
-        public NetworkManager() { singleton = this; }
-
-        public void StartHost()
+        foreach (NetworkIdentity identity in UnityEngine.Object.FindObjectsOfType<NetworkIdentity>().Where(i => !i.spawned))
         {
-            NetworkServer.active = true;
-            NetworkClient.active = true;
+            Spawn(identity.gameObject);
         }
-
-        public void StopServer() => NetworkServer.active = false;
     }
+
+    public static void Shutdown()
+    {
+        active = false;
+        NetworkClient.active = false;
+        connections.Clear();
+    }
+
+    private static List<NetworkBehaviour> Behaviours(GameObject obj) => obj.components.OfType<NetworkBehaviour>().ToList();
+}
+
+public static class NetworkClient
+{
+    public static bool active { get; internal set; }
+}
+
+public class NetworkManager : MonoBehaviour
+{
+    public static NetworkManager singleton { get; private set; }
+    public NetworkManager() { singleton = this; }
+
+    public void StartHost()
+    {
+        NetworkServer.active = true;
+        NetworkClient.active = true;
+    }
+
+    public void StopServer() => NetworkServer.active = false;
 }

@@ -2,23 +2,22 @@
 // their values.
 using UnityEngine;
 
-namespace TMPro
+namespace TMPro;
+
+public class TMP_Text : MonoBehaviour
 {
-    public class TMP_Text : MonoBehaviour
-    {
-        public string text = "";
-        public Color color = Color.white;
-    }
+    public string text = "";
+    public Color color = Color.white;
+}
 
-    public class TextMeshProUGUI : TMP_Text { }
+public class TextMeshProUGUI : TMP_Text { }
 
-    public class TMP_InputField : MonoBehaviour
-    {
-        public string text = "";
-    }
+public class TMP_InputField : MonoBehaviour
+{
+    public string text = "";
+}
 
-    public class TMP_Dropdown : MonoBehaviour
-    {
-        public int value;
-    }
+public class TMP_Dropdown : MonoBehaviour
+{
+    public int value;
 }
