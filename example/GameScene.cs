@@ -97,6 +97,7 @@ public class GameScene
         GameObject local = scene.Players[0];
         camera.transform.SetParent(local.transform);
         camera.transform.position = local.transform.position + new Vector3(0, 0.5f, 0);
+        // The player's children, in order: third-person camera, gun, body and name tag.
         scene.Particles = local.transform.GetChild(1).GetComponent<ParticleSystem>();
         scene.Body = local.transform.GetChild(2).gameObject;
         scene.ThirdPersonCamera = local.transform.GetChild(0).gameObject;
