@@ -20,8 +20,12 @@ while (NetworkServer.active && (line = System.Console.ReadLine()) != null)
         System.Console.WriteLine(scene.DropdownText.text);
         continue;
     }
-    int frames = words.Length > 0 && int.TryParse(words[0], out int count) ? count : 1;
-    Input.Hold(words.Skip(words.Length > 0 && int.TryParse(words[0], out _) ? 1 : 0).ToArray());
+    int frames = 1;
+    if (words.Length > 0 && int.TryParse(words[0], out int count))
+    {
+        (frames, words) = (count, words[1..]);
+    }
+    Input.Hold(words);
     for (int i = 0; i < frames && NetworkServer.active; i++)
     {
         Engine.Step();
