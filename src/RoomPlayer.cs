@@ -14,12 +14,13 @@ public class RoomPlayer : NetworkBehaviour {
             _positions.Add(spawnPointsParrent.transform.GetChild(i).transform); 
         }
         // The spawn index follows the server's connection count, so the Nth connection takes
-        // SpawnPool child N-1; there must be enough children.
-        RpcMovePlayer(_positions[NetworkServer.connections.Count - 1].transform);
+        // SpawnPool child N-1; there must be enough children. The position is sent, since a spawn
+        // point has no network identity and would reach clients as null.
+        RpcMovePlayer(_positions[NetworkServer.connections.Count - 1].position);
     }
     [ClientRpc]
-    private void RpcMovePlayer(Transform parent) {
-        transform.position = parent.position;
+    private void RpcMovePlayer(Vector3 position) {
+        transform.position = position;
     }
     
     private List<Transform> _positions = new List<Transform>();
