@@ -57,11 +57,11 @@ public class FinishMovie : NetworkBehaviour
         }
 
         vinnerMovement.position = _vinnerPoint.position;
-        // Turns the components switched off above back on once the new position is set.
+        // Turns the components switched off above back on once the new position is set. This runs
+        // on each client itself, since a client can't send a client RPC.
         RpcEnableComponents(vinnerMovement);
     }
 
-    [ClientRpc]
     private void RpcEnableComponents(Transform vinnerMovement)
     {
         PlayerMovement playerMovement = vinnerMovement.GetComponent<PlayerMovement>();
