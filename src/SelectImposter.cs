@@ -21,19 +21,19 @@ public class SelectImposter : NetworkBehaviour {
             }
         }
 
-        RpcSetImposter();
-    }
-
-    [ClientRpc]
-    private void RpcSetImposter() {
         if (players.Count == 0) {
             return;
         }
 
-        // The integer Random.Range excludes its maximum, so the index always falls within 0 to
-        // Count-1.
+        // The server picks, since only it fills the list, and every client gets the same pick. The
+        // integer Random.Range excludes its maximum, so the index always falls within 0 to Count-1.
         var imposterIndex = Random.Range(0, players.Count);
-        currentImposter = players[imposterIndex];
+        RpcSetImposter(players[imposterIndex]);
+    }
+
+    [ClientRpc]
+    private void RpcSetImposter(PlayerMovement imposter) {
+        currentImposter = imposter;
         // The Imposter component is added only once, even when the same player is picked again.
         if (currentImposter.GetComponent<Imposter>() == null) {
             currentImposter.gameObject.AddComponent<Imposter>();
