@@ -25,11 +25,16 @@ public class TrapActivator : NetworkBehaviour
 
     private void Update()
     {
-        // Checked every frame. It keeps sending while the condition holds, until the RPC clears
-        // _canActivate.
+        // Checked every frame. The flag is cleared here too, since a server alone runs no RPC body,
+        // and such a server runs the cycle that sets it again.
         if (_playerNearby && _canActivate)
         {
+            _canActivate = false;
             RpcActivateTrap();
+            if (!isClient)
+            {
+                StartCoroutine(ActivateTrapForDuration());
+            }
         }
     }
 

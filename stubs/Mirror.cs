@@ -27,6 +27,7 @@ public class NetworkIdentity : MonoBehaviour
 public class NetworkBehaviour : MonoBehaviour
 {
     public bool isLocalPlayer => GetComponent<NetworkIdentity>().isLocalPlayer;
+    public bool isClient => NetworkClient.active;
     public virtual void OnStartServer() { }
     public virtual void OnStartClient() { }
     public virtual void OnStartAuthority() { }
