@@ -15,6 +15,7 @@ public class TrapActivator : NetworkBehaviour
 
     [SyncVar] private bool _canActivate = true;
     [SyncVar] private bool _playerNearby;
+    private int _playersNearby;
     
     private Renderer _renderer;
     
@@ -76,6 +77,7 @@ public class TrapActivator : NetworkBehaviour
         
         if (other.TryGetComponent<PlayerMovement>(out PlayerMovement playerMovement))
         {
+            _playersNearby++;
             _playerNearby = true;
         }
     }
@@ -88,10 +90,10 @@ public class TrapActivator : NetworkBehaviour
             return;
         }
         
-        // Any player leaving clears the flag, even if another player is still inside.
+        // The flag clears when the last player inside leaves.
         if (other.TryGetComponent<PlayerMovement>(out PlayerMovement playerMovement))
         {
-            _playerNearby = false;
+            _playerNearby = --_playersNearby > 0;
         }
     }
 }
