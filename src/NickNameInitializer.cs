@@ -6,14 +6,16 @@ public class NickNameInitializer : NetworkBehaviour
 {
     [SerializeField] private TMP_Text _nickName;
 
-    private string _playerName;
+    [SyncVar] private string _playerName;
     
     /// <summary>
     /// Each client sends the nickname from its local ServerSettings, and the server then relays it
-    /// to all clients. Nothing is sent when ServerSettings is absent.
+    /// to all clients. Nothing is sent when ServerSettings is absent. A client that joins later shows
+    /// the synced name that was set before.
     /// </summary>
     public override void OnStartClient()
     {
+        _nickName.text = _playerName;
         ServerSettings serverSettings = FindObjectOfType<ServerSettings>();
         if (serverSettings != null)
         {
