@@ -152,7 +152,7 @@ public class GameScene
     }
 
     // Sets a serialized field as the inspector does.
-    private static T Set<T>(T target, string field, object value)
+    public static T Set<T>(T target, string field, object value)
     {
         typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         return target;

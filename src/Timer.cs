@@ -40,9 +40,9 @@ public class Timer : NetworkBehaviour
 
             _seconds = _seconds - 1;
 
-            // For example, at 0:01 seconds drops to 0 and minutes to -1, seconds stay 0, and the
-            // loop ends. At 2:01 it becomes 1:59.
-            if (_seconds <= 0)
+            // For example, at 0:01 seconds drop to 0 and the loop ends. At 2:01 it becomes 2:00,
+            // and then 1:59.
+            if (_seconds < 0)
             {
                 _minutes = _minutes - 1;
 

@@ -63,6 +63,12 @@ public class GameTests
         Assert.True(NetworkServer.active);
         Play(1);
         Assert.False(NetworkServer.active);
+
+        // At m:1 the next second shows m:0, not (m-1):59.
+        scene = GameScene.Build("Alice", 1);
+        GameScene.Set(GameScene.Set(Object.FindObjectOfType<Timer>(), "_minutes", 1), "_seconds", 1);
+        Play(20);
+        Assert.Equal("1:0", scene.TimerText.text);
     }
 
     [Fact]
