@@ -59,10 +59,10 @@ public class FinishMovie : NetworkBehaviour
         vinnerMovement.position = _vinnerPoint.position;
         // Turns the components switched off above back on once the new position is set. This runs
         // on each client itself, since a client can't send a client RPC.
-        RpcEnableComponents(vinnerMovement);
+        EnableComponents(vinnerMovement);
     }
 
-    private void RpcEnableComponents(Transform vinnerMovement)
+    private void EnableComponents(Transform vinnerMovement)
     {
         PlayerMovement playerMovement = vinnerMovement.GetComponent<PlayerMovement>();
         CharacterController characterController = vinnerMovement.GetComponent<CharacterController>();
