@@ -41,10 +41,10 @@ public class FinishMovie : NetworkBehaviour
     /// enabled CharacterController can override a direct position write.
     /// </summary>
     [ClientRpc]
-    public void TeleportToVinnerPoint(Transform vinnerMovement)
+    public void TeleportToVinnerPoint(Transform vinner)
     {
-        PlayerMovement playerMovement = vinnerMovement.GetComponent<PlayerMovement>();
-        CharacterController characterController = vinnerMovement.GetComponent<CharacterController>();
+        PlayerMovement playerMovement = vinner.GetComponent<PlayerMovement>();
+        CharacterController characterController = vinner.GetComponent<CharacterController>();
         
         if (playerMovement != null)
         {
@@ -56,16 +56,16 @@ public class FinishMovie : NetworkBehaviour
             characterController.enabled = false;
         }
 
-        vinnerMovement.position = _vinnerPoint.position;
+        vinner.position = _vinnerPoint.position;
         // Turns the components switched off above back on once the new position is set. This runs
         // on each client itself, since a client can't send a client RPC.
-        EnableComponents(vinnerMovement);
+        EnableComponents(vinner);
     }
 
-    private void EnableComponents(Transform vinnerMovement)
+    private void EnableComponents(Transform vinner)
     {
-        PlayerMovement playerMovement = vinnerMovement.GetComponent<PlayerMovement>();
-        CharacterController characterController = vinnerMovement.GetComponent<CharacterController>();
+        PlayerMovement playerMovement = vinner.GetComponent<PlayerMovement>();
+        CharacterController characterController = vinner.GetComponent<CharacterController>();
 
         if (playerMovement.enabled == false)
         {
