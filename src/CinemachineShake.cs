@@ -13,12 +13,12 @@ public class CinemachineShake : MonoBehaviour
         _virtualCamera = GetComponent<CinemachineVirtualCamera>();
     }
 
-    public void ShakeCamera(float _intensity, float time)
+    public void ShakeCamera(float intensity, float time)
     {
         // The Perlin noise stage is looked up on every call, so it must be on the virtual camera
         // when shaking starts.
         CinemachineBasicMultiChannelPerlin perlin = _virtualCamera.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
-        perlin.m_AmplitudeGain = _intensity;
+        perlin.m_AmplitudeGain = intensity;
         _shakeTimer = time;
         // Each call starts its own stop coroutine, and whichever finishes first sets the gain back
         // to zero.
