@@ -20,7 +20,7 @@ public class FinishTrigger : NetworkBehaviour
         {
             if (_finishMovie != null)
             {
-                _finishMovie.TeleportToVinnerPoint(other.gameObject.transform);
+                _finishMovie.TeleportToVinnerPoint(other.transform);
                 // Sends the scene's Timer to clients. Each client disables its copy, which runs
                 // Timer.OnDisable.
                 RpcDisableTimer(FindObjectOfType<Timer>());

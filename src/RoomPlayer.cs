@@ -11,7 +11,7 @@ public class RoomPlayer : NetworkBehaviour {
     private void CmdSetPlayerPosition() {
         GameObject spawnPointsParrent = FindObjectOfType<SpawnPool>().gameObject;
         for (int i = 0; i < spawnPointsParrent.transform.childCount; i++) {
-            _positions.Add(spawnPointsParrent.transform.GetChild(i).transform); 
+            _positions.Add(spawnPointsParrent.transform.GetChild(i)); 
         }
         // The spawn index follows the server's connection count, so the Nth connection takes
         // SpawnPool child N-1; there must be enough children. The position is sent, since a spawn
